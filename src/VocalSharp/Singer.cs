@@ -256,9 +256,9 @@ namespace VocalSharp
                         // drops every line after it.
                         try
                         {
-                            if (File.Exists(singerPath + "\\singer.ini"))
+                            if (File.Exists(System.IO.Path.Combine(singerPath, "singer.ini")))
                             {
-                                string[] lines = File.ReadAllLines(singerPath + "\\singer.ini");
+                                string[] lines = File.ReadAllLines(System.IO.Path.Combine(singerPath, "singer.ini"));
                                 foreach (string line in lines)
                                 {
                                     string[] array = line.Split('=');
@@ -357,9 +357,9 @@ namespace VocalSharp
                         Dictionary<string, float> pfs = new Dictionary<string, float>();
                         try
                         {
-                            if (File.Exists(singerPath + "\\singer.ini"))
+                            if (File.Exists(System.IO.Path.Combine(singerPath, "singer.ini")))
                             {
-                                string[] lines = File.ReadAllLines(singerPath + "\\singer.ini");
+                                string[] lines = File.ReadAllLines(System.IO.Path.Combine(singerPath, "singer.ini"));
                                 foreach (string line in lines)
                                 {
                                     string[] array = line.Split('=');
@@ -450,7 +450,7 @@ namespace VocalSharp
             if ((object)symbolIndex == (object)SymbolIndex.BlankSymbolIndex)
                 return VSDX.BlankVSDX;
 
-            string path = Path + "\\" + symbolIndex.sample + ".vsdx";
+            string path = System.IO.Path.Combine(Path, symbolIndex.sample + ".vsdx");
             // A missing .vsdx file gives the default data rather than an exception.
             if (!File.Exists(path)) return VSDX.DefaultVSDX;
             List<float[]> glottalEnvelope = new List<float[]>();
@@ -487,7 +487,7 @@ namespace VocalSharp
             // The optional .vsdx+ companion has the same layout at the same dataIndex. Only its
             // glottal envelopes are kept, and lastGlottalEnvelope stays null when the file is
             // absent.
-            path = Path + "\\" + symbolIndex.sample + ".vsdx+";
+            path = System.IO.Path.Combine(Path, symbolIndex.sample + ".vsdx+");
             if (File.Exists(path))
             {
                 lastGlottalEnvelope = new List<float[]>();

@@ -17,6 +17,20 @@ namespace VocalSharp
 
         public static float[] pitchCent2f;
         /// <summary>
+        /// 建立频率表: one frequency a pitch and one a cent, in equal temperament from A4 (440 Hz at
+        /// pitch 57 and at cent 5700). Built once, at the program's start.
+        /// </summary>
+        public static void InitFrequencyTables()
+        {
+            if (pitch2f != null) return;
+            pitch2f = new float[128];
+            for (int i = 0; i < pitch2f.Length; i++)
+                pitch2f[i] = 440 * Mathf.Pow(2, (i - A4) / 12f);
+            pitchCent2f = new float[128 * 100];
+            for (int i = 0; i < pitchCent2f.Length; i++)
+                pitchCent2f[i] = 440 * Mathf.Pow(2, (i - A4Percent) / 1200f);
+        }
+        /// <summary>
         /// 根据音名获取音高枚举,同时处理同音的情况
         /// </summary>
         public static Pitch GetPitch(string pitch)
