@@ -19,6 +19,7 @@ namespace SceneHost
         {
             public PointerEventData data;
             public GameObject down, drag, click;
+            public Vector2 position;
             public bool dragging;
         }
         private readonly Dictionary<PointerEventData.InputButton, Press> presses = new Dictionary<PointerEventData.InputButton, Press>();
@@ -62,8 +63,10 @@ namespace SceneHost
                 if (press.drag == null) continue;
                 if (!press.dragging)
                 {
+                    // The drag begins where the press was: this event system has no threshold.
                     press.dragging = true;
-                    Send<IBeginDragHandler>(press.drag, h => h.OnBeginDrag(press.data));
+                    PointerEventData begin = new PointerEventData { button = press.data.button, position = press.position };
+                    Send<IBeginDragHandler>(press.drag, h => h.OnBeginDrag(begin));
                 }
                 Send<IDragHandler>(press.drag, h => h.OnDrag(press.data));
             }
@@ -77,7 +80,7 @@ namespace SceneHost
         {
             MoveTo(x, y);
             Input.SetMouseButton((int)button, true);
-            Press press = new Press { data = new PointerEventData { button = button, position = new Vector2(x, y) } };
+            Press press = new Press { data = new PointerEventData { button = button, position = new Vector2(x, y) }, position = new Vector2(x, y) };
             GameObject hit = Raycast();
             press.down = Execute<IPointerDownHandler>(hit, h => h.OnPointerDown(press.data));
             press.click = Handler<IPointerClickHandler>(hit);
