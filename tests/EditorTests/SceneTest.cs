@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using VocalSharp;
+using Xunit;
 
 namespace EditorTests
 {
@@ -35,6 +36,11 @@ namespace EditorTests
         {
             Drag(PointerEventData.InputButton.Left, X(pos) + 1, Y(pitch), X(pos + duration) + 1, Y(pitch));
             return Track.Notes.Find(note => note.pos == pos);
+        }
+
+        protected static void Near(float expected, float actual, float tolerance)
+        {
+            Assert.InRange(actual, expected - tolerance, expected + tolerance);
         }
 
         protected void WithKey(KeyCode key, System.Action action)
