@@ -11,12 +11,20 @@ namespace EditorTests
     /// Each test starts the program through the example host's scene, and plays input through it.
     /// Screen: tick t at x = t / 10, pitch p from y = 100 - 660 + 20 p (A4: 580 to 600).
     /// </summary>
-    public abstract class SceneTest
+    public abstract class SceneTest : System.IDisposable
     {
         protected readonly Player Player = new Player(Scene.Build());
         protected VSEditor Editor => Player.Scene.Editor;
         protected PianoWindow Window => Player.Scene.PianoWindow;
         protected NoteTrack Track => Editor.EditTrack;
+
+        /// <summary>
+        /// The pointer leaves the screen, so that nothing stays hovered for the next test.
+        /// </summary>
+        public void Dispose()
+        {
+            Player.Move(-1, -1);
+        }
 
         protected static float X(int tick) => tick / 10f;
         protected static float Y(Pitch pitch) => -560 + 20 * (int)pitch + 10;
