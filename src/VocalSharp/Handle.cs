@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace VocalSharp
@@ -29,105 +30,80 @@ namespace VocalSharp
     }
     /// <summary>
     /// A stroke on one of the track's curves: the cells before, the cells after (null for a
-    /// reset to the default), from the index of the first cell.
+    /// reset to the default), from the index of the first cell; redrawn in its view.
     /// </summary>
     public abstract class DrawHandle<T> : Handle
     {
-        private readonly List<T> before, after;
+        private readonly List<T> before, after, cells;
         private readonly int index;
+        private readonly Func<T> byDefault;
+        private readonly CurveView view;
         protected readonly NoteTrack track;
-        protected DrawHandle(List<T> before, List<T> after, int index, NoteTrack track)
+        protected DrawHandle(List<T> before, List<T> after, int index, NoteTrack track, List<T> cells, Func<T> byDefault, CurveView view)
         {
             this.before = before;
             this.after = after;
             this.index = index;
             this.track = track;
+            this.cells = cells;
+            this.byDefault = byDefault;
+            this.view = view;
         }
-        protected abstract List<T> Cells { get; }
-        protected abstract T Default { get; }
-        protected abstract CurveView View { get; }
         protected override void OnUndo()
         {
-            for (int i = 0; i < before.Count; i++) Cells[index + i] = before[i];
+            for (int i = 0; i < before.Count; i++) cells[index + i] = before[i];
             Redraw();
         }
         protected override void OnRedo()
         {
-            for (int i = 0; i < before.Count; i++) Cells[index + i] = after == null ? Default : after[i];
+            for (int i = 0; i < before.Count; i++) cells[index + i] = after == null ? byDefault() : after[i];
             Redraw();
         }
         protected virtual void Redraw()
         {
-            View.Draw();
+            view.Draw();
             Track.VSEditor.NoteTrackWaveRender.Draw();
             track.CorrectRender(index, index + before.Count);
         }
     }
     public class DrawDYNHandle : DrawHandle<byte>
     {
-        public DrawDYNHandle(List<byte> before, List<byte> after, int index, NoteTrack track) : base(before, after, index, track) { }
-        protected override List<byte> Cells => track.DYN;
-        protected override byte Default => track.DefaultDYN;
-        protected override CurveView View => Track.VSEditor.PianoWindow.DYN;
+        public DrawDYNHandle(List<byte> before, List<byte> after, int index, NoteTrack track) : base(before, after, index, track, track.DYN, () => track.DefaultDYN, Track.VSEditor.PianoWindow.DYN) { }
     }
     public class DrawSTRHandle : DrawHandle<byte>
     {
-        public DrawSTRHandle(List<byte> before, List<byte> after, int index, NoteTrack track) : base(before, after, index, track) { }
-        protected override List<byte> Cells => track.STR;
-        protected override byte Default => track.DefaultSTR;
-        protected override CurveView View => Track.VSEditor.PianoWindow.STR;
+        public DrawSTRHandle(List<byte> before, List<byte> after, int index, NoteTrack track) : base(before, after, index, track, track.STR, () => track.DefaultSTR, Track.VSEditor.PianoWindow.STR) { }
     }
     public class DrawBRIHandle : DrawHandle<byte>
     {
-        public DrawBRIHandle(List<byte> before, List<byte> after, int index, NoteTrack track) : base(before, after, index, track) { }
-        protected override List<byte> Cells => track.BRI;
-        protected override byte Default => track.DefaultBRI;
-        protected override CurveView View => Track.VSEditor.PianoWindow.BRI;
+        public DrawBRIHandle(List<byte> before, List<byte> after, int index, NoteTrack track) : base(before, after, index, track, track.BRI, () => track.DefaultBRI, Track.VSEditor.PianoWindow.BRI) { }
     }
     public class DrawVOCHandle : DrawHandle<byte>
     {
-        public DrawVOCHandle(List<byte> before, List<byte> after, int index, NoteTrack track) : base(before, after, index, track) { }
-        protected override List<byte> Cells => track.VOC;
-        protected override byte Default => track.DefaultVOC;
-        protected override CurveView View => Track.VSEditor.PianoWindow.VOC;
+        public DrawVOCHandle(List<byte> before, List<byte> after, int index, NoteTrack track) : base(before, after, index, track, track.VOC, () => track.DefaultVOC, Track.VSEditor.PianoWindow.VOC) { }
     }
     public class DrawBREHandle : DrawHandle<byte>
     {
-        public DrawBREHandle(List<byte> before, List<byte> after, int index, NoteTrack track) : base(before, after, index, track) { }
-        protected override List<byte> Cells => track.BRE;
-        protected override byte Default => track.DefaultBRE;
-        protected override CurveView View => Track.VSEditor.PianoWindow.BRE;
+        public DrawBREHandle(List<byte> before, List<byte> after, int index, NoteTrack track) : base(before, after, index, track, track.BRE, () => track.DefaultBRE, Track.VSEditor.PianoWindow.BRE) { }
     }
     public class DrawGENHandle : DrawHandle<byte>
     {
-        public DrawGENHandle(List<byte> before, List<byte> after, int index, NoteTrack track) : base(before, after, index, track) { }
-        protected override List<byte> Cells => track.GEN;
-        protected override byte Default => track.DefaultGEN;
-        protected override CurveView View => Track.VSEditor.PianoWindow.GEN;
+        public DrawGENHandle(List<byte> before, List<byte> after, int index, NoteTrack track) : base(before, after, index, track, track.GEN, () => track.DefaultGEN, Track.VSEditor.PianoWindow.GEN) { }
     }
     public class DrawGWLHandle : DrawHandle<byte>
     {
-        public DrawGWLHandle(List<byte> before, List<byte> after, int index, NoteTrack track) : base(before, after, index, track) { }
-        protected override List<byte> Cells => track.GWL;
-        protected override byte Default => track.DefaultGWL;
-        protected override CurveView View => Track.VSEditor.PianoWindow.GWL;
+        public DrawGWLHandle(List<byte> before, List<byte> after, int index, NoteTrack track) : base(before, after, index, track, track.GWL, () => track.DefaultGWL, Track.VSEditor.PianoWindow.GWL) { }
     }
     public class DrawXSYHandle : DrawHandle<byte>
     {
-        public DrawXSYHandle(List<byte> before, List<byte> after, int index, NoteTrack track) : base(before, after, index, track) { }
-        protected override List<byte> Cells => track.XSY;
-        protected override byte Default => track.DefaultXSY;
-        protected override CurveView View => Track.VSEditor.PianoWindow.XSY;
+        public DrawXSYHandle(List<byte> before, List<byte> after, int index, NoteTrack track) : base(before, after, index, track, track.XSY, () => track.DefaultXSY, Track.VSEditor.PianoWindow.XSY) { }
     }
     /// <summary>
-    /// 音高偏移的记录: a reset writes 0; the span's frequency is computed again before it renders.
+    /// 音高偏移的记录: a reset writes 0; the frequency is computed again before it renders.
     /// </summary>
     public class DrawPITHandle : DrawHandle<short>
     {
-        public DrawPITHandle(List<short> before, List<short> after, int index, NoteTrack track) : base(before, after, index, track) { }
-        protected override List<short> Cells => track.PIT;
-        protected override short Default => 0;
-        protected override CurveView View => Track.VSEditor.PianoWindow.PIT;
+        public DrawPITHandle(List<short> before, List<short> after, int index, NoteTrack track) : base(before, after, index, track, track.PIT, () => 0, Track.VSEditor.PianoWindow.PIT) { }
         protected override void Redraw()
         {
             track.ReFrequency(0, track.frequency.Length - 1);

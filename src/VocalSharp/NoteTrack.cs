@@ -7,7 +7,8 @@ namespace VocalSharp
 {
     /// <summary>
     /// 音符轨道: notes sung by a singer, their parameter curves (one cell a tick), the pitch and
-    /// frequency (one value a project index) and the rendered sound.
+    /// frequency (one value a project index) and the rendered sound. The rendering is a plain
+    /// stand-in for the synthesis engine, which is not among these files (see Render).
     /// </summary>
     public class NoteTrack : Track
     {
