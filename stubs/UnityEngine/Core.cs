@@ -1,4 +1,4 @@
-// Stand-in for the game engine's API (objects, components, transforms and the frame loop): only
+// Stand-in for Unity's engine API (objects, components, transforms and the frame loop): only
 // what src/ and the example scene call. The host builds GameObjects and runs frames through it.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for the game engine's API (value types and Mathf): only what src/ and the example scene call.
+// Stand-in for Unity's engine API (value types and Mathf): only what src/ and the example scene call.
 using System;
 
 namespace UnityEngine

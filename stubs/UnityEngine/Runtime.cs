@@ -1,4 +1,4 @@
-// Stand-in for the game engine's API (input, clock, textures, canvases): only what src/ and the
+// Stand-in for Unity's engine API (input, clock, textures, canvases): only what src/ and the
 // example scene call. Input and the clock are state that the host sets.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for the game engine's UI API (events, pointer events, UI components, layout): only what
+// Stand-in for Unity's UI API (events, pointer events, UI components, layout): only what
 // src/ and the example scene call. Drawing is left out: components hold their state.
 using System.Collections.Generic;
 using UnityEngine.Events;

@@ -84,7 +84,7 @@ namespace EditorTests
                 Assert.Equal(16, reader.WaveFormat.BitsPerSample);
                 Assert.Equal((1920 + Syllable.TailLength) / 960.0, reader.TotalTime.TotalSeconds, 2);
                 byte[] data = new byte[reader.Length];
-                reader.Read(data, 0, data.Length);
+                reader.ReadExactly(data);
                 Assert.Contains(data, b => b != 0);
             }
         }
