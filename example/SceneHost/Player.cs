@@ -133,13 +133,13 @@ namespace SceneHost
 
         public void SetToggle(string name, bool on)
         {
-            Scene.Find(name).GetComponent<Toggle>().isOn = on;
+            Logged(() => Scene.Find(name).GetComponent<Toggle>().isOn = on);
             Frame();
         }
 
         public void SetDropdown(string name, int value)
         {
-            Scene.Find(name).GetComponent<Dropdown>().value = value;
+            Logged(() => Scene.Find(name).GetComponent<Dropdown>().value = value);
             Frame();
         }
 
@@ -147,7 +147,7 @@ namespace SceneHost
         {
             InputField field = Scene.Find(name).GetComponent<InputField>();
             field.text = text;
-            field.onEndEdit.Invoke(text);
+            Logged(() => field.onEndEdit.Invoke(text));
             Frame();
         }
 
@@ -194,22 +194,26 @@ namespace SceneHost
         }
 
         /// <summary>
-        /// Calls every component of the object that handles the event; as in the engine, an
-        /// exception is logged and the rest goes on.
+        /// Calls every component of the object that handles the event.
         /// </summary>
         private static void Send<T>(GameObject go, Action<T> call)
         {
             foreach (Component component in new List<Component>(go.Components))
+                if (component is T handler) Logged(() => call(handler));
+        }
+
+        /// <summary>
+        /// As in the engine, an exception in a handler or a listener is logged and the rest goes on.
+        /// </summary>
+        private static void Logged(Action call)
+        {
+            try
             {
-                if (!(component is T handler)) continue;
-                try
-                {
-                    call(handler);
-                }
-                catch (Exception e)
-                {
-                    Debug.Log(e);
-                }
+                call();
+            }
+            catch (Exception e)
+            {
+                Debug.Log(e);
             }
         }
     }

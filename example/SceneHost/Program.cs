@@ -14,9 +14,12 @@ namespace SceneHost
     /// </summary>
     public static class Program
     {
-        public static void Main()
+        /// <summary>
+        /// The first argument, if any, is the path of the .srdx voicebank to sing with.
+        /// </summary>
+        public static void Main(string[] args)
         {
-            Player player = new Player(Scene.Build());
+            Player player = new Player(Scene.Build(args.FirstOrDefault()));
             string line;
             while ((line = Console.ReadLine()) != null)
             {

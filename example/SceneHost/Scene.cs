@@ -21,7 +21,10 @@ namespace SceneHost
         public VSDXTool VSDXTool;
         public VSDXMFTool VSDXMFTool;
 
-        public static Scene Build()
+        /// <summary>
+        /// The scene, its editor starting with the voicebank at singerPath, or the preset without one.
+        /// </summary>
+        public static Scene Build(string singerPath = null)
         {
             GameObject.All.Clear();
             Scene scene = new Scene();
@@ -40,6 +43,7 @@ namespace SceneHost
             editor.DefaultSingerSelectedColor = new Color(1f, 0.5f, 0.2f);
             editor.DefaultSingerHead = Blank();
             editor.DefaultSingerImage = Blank();
+            editor.SingerPath = singerPath;
             editor.Stretch = new Texture2D(16, 16, GraphicsFormat.R8G8B8A8_UNorm, TextureCreationFlags.None);
             editor.CanvasScaler = scaler;
 
@@ -72,8 +76,15 @@ namespace SceneHost
             RectTransform parameterWindow = Stretch(Make<Image>("ParameterWindow", area, 0, 0, 0, 0).gameObject, new Vector2(1, 0.3f), Vector2.zero);
             window.ParameterArea = area;
             window.ParameterWindow = parameterWindow;
-            window.Title = Stretch(Make<Image>("Title", area, 0, 0, 0, 0).gameObject, new Vector2(1, 0.3f), new Vector2(0, 20));
+            // The title is the handle of a slider over the area, which has no Image of its own.
+            Slider title = Make<Slider>("TitleSlider", area, 0, 0, 0, 0);
+            Stretch(title.gameObject, Vector2.one, Vector2.zero);
+            window.Title = Stretch(Make<Image>("Title", title.transform, 0, 0, 0, 0).gameObject, new Vector2(1, 0.3f), new Vector2(0, 20));
             window.Title.anchorMin = new Vector2(0, 0.3f);
+            title.handleRect = window.Title;
+            title.direction = Slider.Direction.BottomToTop;
+            title.value = 0.3f;
+            title.onValueChanged.AddListener(value => window.OnTitleMove());
             window.DYN = View<DYN>("DYN", parameterWindow, editor);
             window.STR = View<STR>("STR", parameterWindow, editor);
             window.BRI = View<BRI>("BRI", parameterWindow, editor);
@@ -89,15 +100,15 @@ namespace SceneHost
             wave.VSEditor = editor;
             wave.Edit = Make<Toggle>("EditWave", canvas, 1010, 700, 20, 20);
 
-            // The curve toggles: one edited at a time in the Parameter group, each shown or not.
+            // The curve toggles: one edited at a time in the Parameter group, which switches DYN's,
+            // its first, on at the start; each shown or not.
             window.Parameter = Make<ToggleGroup>("Parameter", canvas, 0, 0, 0, 0);
-            CurveView[] views = { window.PIT, window.DYN, window.STR, window.BRI, window.VOC, window.BRE, window.GEN, window.GWL, window.XSY, window.CUR };
+            CurveView[] views = { window.DYN, window.STR, window.BRI, window.VOC, window.BRE, window.GEN, window.GWL, window.XSY, window.CUR, window.PIT };
             for (int i = 0; i < views.Length; i++)
             {
                 CurveView view = views[i];
                 view.Edit = Make<Toggle>("Edit" + view.gameObject.name, canvas, 1010 + 25 * i, 770, 20, 20);
                 view.Edit.group = window.Parameter;
-                view.Edit.isOn = view is DYN;
                 view.Edit.onValueChanged.AddListener(on => window.SetParameterText());
                 view.Show = Make<Toggle>("Show" + view.gameObject.name, canvas, 1010 + 25 * i, 740, 20, 20);
                 view.Show.isOn = true;

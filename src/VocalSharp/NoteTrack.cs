@@ -51,14 +51,12 @@ namespace VocalSharp
             Grow(StartDuration);
             RePitch();
         }
+        /// <summary>
+        /// The ticks the curves cover
+        /// </summary>
         public override int Duration
         {
-            get
-            {
-                int end = 0;
-                foreach (Note note in Notes) end = Math.Max(end, note.pos + note.duration);
-                return end;
-            }
+            get { return DYN.Count; }
         }
         public override int EI
         {
@@ -123,7 +121,9 @@ namespace VocalSharp
         /// </summary>
         private void ReLink()
         {
-            Grow(Duration + Syllable.TailLength);
+            int end = 0;
+            foreach (Note note in Notes) end = Math.Max(end, note.pos + note.duration);
+            Grow(end + Syllable.TailLength);
             string[] syllables = Notes.ConvertAll(note => Singer.GetSymbols(note.lyric)).ToArray();
             for (int i = 0; i < Notes.Count; i++)
             {

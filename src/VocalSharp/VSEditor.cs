@@ -34,6 +34,10 @@ namespace VocalSharp
         public string DefaultSingerName, DefaultSingerDescription, DefaultSingerLyric;
         public Color DefaultSingerColor, DefaultSingerSelectedColor;
         public Sprite DefaultSingerHead, DefaultSingerImage;
+        /// <summary>
+        /// 启动时的声库: the .srdx the first track sings with; without one, or if it can't be read, the preset
+        /// </summary>
+        public string SingerPath;
 
         public PianoWindow PianoWindow;
         public PianoWindowRender PianoWindowRender;
@@ -106,7 +110,7 @@ namespace VocalSharp
         /// </summary>
         public int Duration
         {
-            get { return EditTrack.DYN.Count; }
+            get { return EditTrack.Duration; }
         }
         public bool Alt
         {
@@ -131,7 +135,8 @@ namespace VocalSharp
         void Start()
         {
             EditProject = new Project();
-            EditTrack = new NoteTrack("Track 1", EditProject, Singer.DefautSinger) { TrackPanel = TrackPanel, TrackBox = TrackBox };
+            Singer singer = string.IsNullOrEmpty(SingerPath) ? null : Singer.ReadSRDX(SingerPath);
+            EditTrack = new NoteTrack("Track 1", EditProject, singer ?? Singer.DefautSinger) { TrackPanel = TrackPanel, TrackBox = TrackBox };
             TrackBox.Track = EditTrack;
             Relayout();
             TrackBox.Draw();

@@ -81,9 +81,16 @@ namespace UnityEngine.UI
         public Color color = Color.white;
     }
 
+    /// <summary>
+    /// A group that starts with none of its toggles on switches its first on.
+    /// </summary>
     public class ToggleGroup : UIBehaviour
     {
         internal readonly List<Toggle> toggles = new List<Toggle>();
+        protected override void Start()
+        {
+            if (toggles.Count > 0 && !toggles.Exists(t => t.isOn)) toggles[0].isOn = true;
+        }
     }
 
     /// <summary>
@@ -140,9 +147,35 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Slider : UIBehaviour
+    /// <summary>
+    /// A left press or drag moves the handle to the pointer along its parent's rect, the value
+    /// going from 0 at the start to 1 at the end.
+    /// </summary>
+    public class Slider : UIBehaviour, IPointerDownHandler, IDragHandler
     {
+        public enum Direction { LeftToRight, BottomToTop }
         public float value;
+        public Direction direction;
+        public RectTransform handleRect;
+        public UnityEvent<float> onValueChanged = new UnityEvent<float>();
+
+        public void OnPointerDown(PointerEventData eventData) => OnDrag(eventData);
+
+        public void OnDrag(PointerEventData eventData)
+        {
+            if (eventData.button != PointerEventData.InputButton.Left || handleRect == null) return;
+            int axis = direction == Direction.BottomToTop ? 1 : 0;
+            RectTransform area = (RectTransform)handleRect.parent;
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(area, eventData.position, null, out Vector2 point);
+            float v = Mathf.Clamp01((point[axis] - area.rect.min[axis]) / area.rect.size[axis]);
+            if (v == value) return;
+            value = v;
+            Vector2 anchorMin = handleRect.anchorMin, anchorMax = handleRect.anchorMax;
+            anchorMin[axis] = anchorMax[axis] = v;
+            handleRect.anchorMin = anchorMin;
+            handleRect.anchorMax = anchorMax;
+            onValueChanged.Invoke(v);
+        }
     }
 
     public class Button : UIBehaviour, IPointerClickHandler

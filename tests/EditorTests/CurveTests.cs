@@ -64,6 +64,12 @@ namespace EditorTests
             Drag(InputButton.Right, X(1400), Y(Pitch.A4), X(1600), Y(Pitch.A4));
             Assert.Equal(0, Track.PIT[1500]);
             Assert.NotEqual(0, Track.PIT[1300]);
+
+            Drag(InputButton.Right, X(5200), Y(Pitch.A4), X(5400), Y(Pitch.A4));
+            Drag(InputButton.Right, X(5800), Y(Pitch.A4), X(5600), Y(Pitch.A4));
+            Assert.Equal(new[] { true, false, true, false, true }, new[] { 5100, 5300, 5500, 5700, 5900 }.Select(i => Track.PIT[i] != 0));
+            Undo(KeyCode.Z);
+            Near(140, Track.PIT[5700], 1);
         }
 
         [Fact]
@@ -131,12 +137,13 @@ namespace EditorTests
         [Fact]
         public void TitleAndReferencePanel()
         {
-            Window.Title.position = new Vector3(0, 398);
-            Window.OnTitleMove();
+            Drag(InputButton.Left, 500, 305, 500, 398);
             Vector3[] corners = new Vector3[4];
             Window.ParameterWindow.GetWorldCorners(corners);
             Assert.Equal(398, corners[1].y, 3);
             Assert.Equal(398, Window.Title.position.y, 3);
+            Drag(InputButton.Left, X(1000), 249, X(2000), 249);
+            Near(127, Track.DYN[1500], 1);
 
             Player.Click("RefButton");
             Assert.Equal("关　闭　参　考", Window.RefText.text);

@@ -13,10 +13,18 @@ namespace EditorTests
     /// </summary>
     public abstract class SceneTest : System.IDisposable
     {
-        protected readonly Player Player = new Player(Scene.Build());
+        protected readonly Player Player;
         protected VSEditor Editor => Player.Scene.Editor;
         protected PianoWindow Window => Player.Scene.PianoWindow;
         protected NoteTrack Track => Editor.EditTrack;
+
+        /// <summary>
+        /// The scene starts on the voicebank at singerPath, or on the preset without one.
+        /// </summary>
+        protected SceneTest(string singerPath = null)
+        {
+            Player = new Player(Scene.Build(singerPath));
+        }
 
         /// <summary>
         /// The pointer leaves the screen, so that nothing stays hovered for the next test.

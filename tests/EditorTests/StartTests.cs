@@ -18,6 +18,7 @@ namespace EditorTests
             Assert.Same(Track, Assert.Single(Editor.EditProject.Tracks));
             Assert.Same(Singer.DefautSinger, Track.Singer);
             Assert.Empty(Track.Notes);
+            Assert.Equal(("动态", "128"), (Window.ParameterName.text, Window.DefaultValue.text));
             Assert.Equal(NoteTrack.StartDuration, Editor.Duration);
             Assert.Equal(new Vector2(Editor.Pos2PianoX(Editor.Duration), 128 * Editor.PianoKeyHeight), Editor.PianoInterface.sizeDelta);
         }

@@ -16,9 +16,8 @@ namespace EditorTests
         private const float Strip = 80;
         private readonly Note a, b;
 
-        public TransitionTests()
+        public TransitionTests() : base(Path.Combine(Voicebank.Write(), "voice.srdx"))
         {
-            Track.Singer = Singer.ReadSRDX(Path.Combine(Voicebank.Write(), "voice.srdx"));
             a = new Note(480, 480, Pitch.A4, "la", Trill.DefaultTrill);
             b = new Note(960, 480, Pitch.A4, "ka", Trill.DefaultTrill);
             Track.InsertNotes(new System.Collections.Generic.List<Note> { a, b });
