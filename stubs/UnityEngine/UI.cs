@@ -163,7 +163,7 @@ namespace UnityEngine.UI
 
         public void OnDrag(PointerEventData eventData)
         {
-            if (eventData.button != PointerEventData.InputButton.Left || handleRect == null) return;
+            if (eventData.button != PointerEventData.InputButton.Left) return;
             int axis = direction == Direction.BottomToTop ? 1 : 0;
             RectTransform area = (RectTransform)handleRect.parent;
             RectTransformUtility.ScreenPointToLocalPointInRectangle(area, eventData.position, null, out Vector2 point);
