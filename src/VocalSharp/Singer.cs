@@ -251,9 +251,9 @@ namespace VocalSharp
                         }
 
                         Dictionary<string, float> pfs = new Dictionary<string, float>();
-                        // singer.ini holds "sample=gain" lines, and only names present in samples
-                        // are kept. A repeated name makes Add throw, and the empty catch then
-                        // drops every line after it.
+                        // singer.ini holds "sample=gain" lines, the gain written with a '.', and
+                        // only names present in samples are kept; a repeated name keeps its last
+                        // gain.
                         try
                         {
                             if (File.Exists(System.IO.Path.Combine(singerPath, "singer.ini")))
@@ -268,7 +268,7 @@ namespace VocalSharp
                                         {
                                             if (samples[si] == array[0])
                                             {
-                                                pfs.Add(array[0], Convert.ToSingle(array[1]));
+                                                pfs[array[0]] = Convert.ToSingle(array[1], System.Globalization.CultureInfo.InvariantCulture);
                                                 break;
                                             }
                                         }
@@ -369,7 +369,7 @@ namespace VocalSharp
                                         {
                                             if (samples[si] == array[0])
                                             {
-                                                pfs.Add(array[0], Convert.ToSingle(array[1]));
+                                                pfs[array[0]] = Convert.ToSingle(array[1], System.Globalization.CultureInfo.InvariantCulture);
                                                 break;
                                             }
                                         }

@@ -29,6 +29,7 @@ namespace VocalSharp
 			}
 			else
 			{
+				transform.Find("Label").GetComponent<Text>().fontStyle = FontStyle.Normal;
 				transform.Find("Label").GetComponent<Text>().color = Color.black;
 			}
 		}

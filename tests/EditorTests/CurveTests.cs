@@ -42,6 +42,15 @@ namespace EditorTests
             Assert.NotEqual(128, Track.DYN[1100]);
             Undo(KeyCode.Z);
             Near(127, Track.DYN[1500], 1);
+
+            Drag(InputButton.Left, X(100), Row(0.5f), -50, Row(0.5f));
+            Assert.Equal(127, Track.DYN[0]);
+            Undo(KeyCode.Z);
+            Assert.Equal(128, Track.DYN[0]);
+            Player.Move(500, 500);
+            for (int i = 0; i < 6; i++) WithKey(KeyCode.LeftControl, () => Player.Wheel(-1));
+            Drag(InputButton.Left, 700, Row(0.5f), 950, Row(0.5f));
+            Assert.Equal(127, Track.DYN[Track.Duration - 1]);
         }
 
         [Fact]
@@ -97,6 +106,12 @@ namespace EditorTests
             Assert.Equal(0, Track.PIT[3000]);
             Undo(KeyCode.Z);
             Assert.Equal(0, Track.PIT[2000]);
+            Player.Click(InputButton.Left, X(1000), Y(Pitch.A4));
+            Player.Click(InputButton.Left, X(3000), Y(Pitch.A4));
+            Drag(InputButton.Left, X(500), Y(Pitch.A4), -20, Y(Pitch.B4));
+            Player.Click("AnchorSubmit");
+            Assert.NotEqual(0, Track.PIT[0]);
+            Assert.False(Window.Anchor.gameObject.activeSelf);
 
             Player.Click(InputButton.Left, X(1000), Y(Pitch.A4));
             Player.SetToggle("DrawMode", true);

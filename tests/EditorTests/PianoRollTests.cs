@@ -53,6 +53,11 @@ namespace EditorTests
             Assert.False(Editor.NoteSelect.gameObject.activeSelf);
             WithKey(KeyCode.LeftShift, () => Drag(InputButton.Right, X(0), Y(Pitch.Ab4), X(2400), Y(Pitch.Bb4)));
             Assert.Equal(new[] { a }, Editor.SelectedNotes);
+            WithKey(KeyCode.LeftControl, () => Drag(InputButton.Right, X(0), Y(Pitch.E4), X(2400), Y(Pitch.E4)));
+            Assert.Equal(new[] { a, b }, Editor.SelectedNotes);
+
+            Drag(InputButton.Right, X(500), 70, X(1500), 70);
+            Assert.False(Editor.NoteSelect.gameObject.activeSelf);
         }
 
         [Fact]

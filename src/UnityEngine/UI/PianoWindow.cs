@@ -562,9 +562,9 @@ namespace UnityEngine.UI
             }
             if (eventData.button == PointerEventData.InputButton.Right)
             {
-                // A right drag on empty piano space, outside pitch editing and the parameter area,
-                // shows the selection box.
-                if (HoverNote == null && TailStretch == null && HeadStretch == null && !PIT.isEdit && !DownOnParameter)
+                // A right drag on empty piano space, outside pitch editing, the parameter area and
+                // the wave strip, shows the selection box.
+                if (HoverNote == null && TailStretch == null && HeadStretch == null && !PIT.isEdit && !DownOnParameter && !DownOnWave)
                 {
                     VSEditor.NoteSelect.gameObject.SetActive(true);
                     IsSelecting = true;
@@ -637,17 +637,18 @@ namespace UnityEngine.UI
                         // cells from 9 to 13.
                         if (noteX < LeftDrawPos)
                         {
-                            int index = Mathf.CeilToInt(noteX);
+                            int index = VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration);
                             originBytes.InsertRange(0, VSEditor.EditTrack.DYN.GetRange(index, (Mathf.CeilToInt(LeftDrawPos) - index)));
-                            LeftDrawPos = noteX;
+                            LeftDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
                         // Cells exposed on the right are appended. Capture uses the ceiling on
-                        // both ends, so it matches the half-open cell ranges the write loops use.
+                        // both ends and keeps both edges within 0..VSEditor.Duration, so it
+                        // matches the half-open cell ranges the write loops use.
                         if (noteX > RightDrawPos)
                         {
                             int index = Mathf.CeilToInt(RightDrawPos);
-                            originBytes.AddRange(VSEditor.EditTrack.DYN.GetRange(index, (Mathf.CeilToInt(noteX) - index)));
-                            RightDrawPos = noteX;
+                            originBytes.AddRange(VSEditor.EditTrack.DYN.GetRange(index, (VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration) - index)));
+                            RightDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
 
                         // Each frame fills only the segment between the previous mouse position
@@ -702,15 +703,15 @@ namespace UnityEngine.UI
                         float noteR = VSEditor.Ctrl ? DownR : VSEditor.Mouse2ParameterR(Input.mousePosition.y);
                         if (noteX < LeftDrawPos)
                         {
-                            int index = Mathf.CeilToInt(noteX);
+                            int index = VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration);
                             originBytes.InsertRange(0, VSEditor.EditTrack.STR.GetRange(index, (Mathf.CeilToInt(LeftDrawPos) - index)));
-                            LeftDrawPos = noteX;
+                            LeftDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
                         if (noteX > RightDrawPos)
                         {
                             int index = Mathf.CeilToInt(RightDrawPos);
-                            originBytes.AddRange(VSEditor.EditTrack.STR.GetRange(index, (Mathf.CeilToInt(noteX) - index)));
-                            RightDrawPos = noteX;
+                            originBytes.AddRange(VSEditor.EditTrack.STR.GetRange(index, (VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration) - index)));
+                            RightDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
 
                         float deltaNote = noteX - DownParameterPos;
@@ -748,15 +749,15 @@ namespace UnityEngine.UI
                         float noteR = VSEditor.Ctrl ? DownR : VSEditor.Mouse2ParameterR(Input.mousePosition.y);
                         if (noteX < LeftDrawPos)
                         {
-                            int index = Mathf.CeilToInt(noteX);
+                            int index = VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration);
                             originBytes.InsertRange(0, VSEditor.EditTrack.BRI.GetRange(index, (Mathf.CeilToInt(LeftDrawPos) - index)));
-                            LeftDrawPos = noteX;
+                            LeftDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
                         if (noteX > RightDrawPos)
                         {
                             int index = Mathf.CeilToInt(RightDrawPos);
-                            originBytes.AddRange(VSEditor.EditTrack.BRI.GetRange(index, (Mathf.CeilToInt(noteX) - index)));
-                            RightDrawPos = noteX;
+                            originBytes.AddRange(VSEditor.EditTrack.BRI.GetRange(index, (VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration) - index)));
+                            RightDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
 
                         float deltaNote = noteX - DownParameterPos;
@@ -794,15 +795,15 @@ namespace UnityEngine.UI
                         float noteR = VSEditor.Ctrl ? DownR : VSEditor.Mouse2ParameterR(Input.mousePosition.y);
                         if (noteX < LeftDrawPos)
                         {
-                            int index = Mathf.CeilToInt(noteX);
+                            int index = VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration);
                             originBytes.InsertRange(0, VSEditor.EditTrack.VOC.GetRange(index, (Mathf.CeilToInt(LeftDrawPos) - index)));
-                            LeftDrawPos = noteX;
+                            LeftDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
                         if (noteX > RightDrawPos)
                         {
                             int index = Mathf.CeilToInt(RightDrawPos);
-                            originBytes.AddRange(VSEditor.EditTrack.VOC.GetRange(index, (Mathf.CeilToInt(noteX) - index)));
-                            RightDrawPos = noteX;
+                            originBytes.AddRange(VSEditor.EditTrack.VOC.GetRange(index, (VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration) - index)));
+                            RightDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
 
                         float deltaNote = noteX - DownParameterPos;
@@ -841,15 +842,15 @@ namespace UnityEngine.UI
                         float noteR = VSEditor.Ctrl ? DownR : VSEditor.Mouse2ParameterR(Input.mousePosition.y);
                         if (noteX < LeftDrawPos)
                         {
-                            int index = Mathf.CeilToInt(noteX);
+                            int index = VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration);
                             originBytes.InsertRange(0, VSEditor.EditTrack.BRE.GetRange(index, (Mathf.CeilToInt(LeftDrawPos) - index)));
-                            LeftDrawPos = noteX;
+                            LeftDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
                         if (noteX > RightDrawPos)
                         {
                             int index = Mathf.CeilToInt(RightDrawPos);
-                            originBytes.AddRange(VSEditor.EditTrack.BRE.GetRange(index, (Mathf.CeilToInt(noteX) - index)));
-                            RightDrawPos = noteX;
+                            originBytes.AddRange(VSEditor.EditTrack.BRE.GetRange(index, (VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration) - index)));
+                            RightDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
 
                         float deltaNote = noteX - DownParameterPos;
@@ -888,15 +889,15 @@ namespace UnityEngine.UI
                         float noteR = VSEditor.Ctrl ? DownR : VSEditor.Mouse2ParameterR(Input.mousePosition.y);
                         if (noteX < LeftDrawPos)
                         {
-                            int index = Mathf.CeilToInt(noteX);
+                            int index = VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration);
                             originBytes.InsertRange(0, VSEditor.EditTrack.GEN.GetRange(index, (Mathf.CeilToInt(LeftDrawPos) - index)));
-                            LeftDrawPos = noteX;
+                            LeftDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
                         if (noteX > RightDrawPos)
                         {
                             int index = Mathf.CeilToInt(RightDrawPos);
-                            originBytes.AddRange(VSEditor.EditTrack.GEN.GetRange(index, (Mathf.CeilToInt(noteX) - index)));
-                            RightDrawPos = noteX;
+                            originBytes.AddRange(VSEditor.EditTrack.GEN.GetRange(index, (VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration) - index)));
+                            RightDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
 
                         float deltaNote = noteX - DownParameterPos;
@@ -994,15 +995,15 @@ namespace UnityEngine.UI
                         float noteR = VSEditor.Ctrl ? DownR : VSEditor.Mouse2ParameterR(Input.mousePosition.y);
                         if (noteX < LeftDrawPos)
                         {
-                            int index = Mathf.CeilToInt(noteX);
+                            int index = VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration);
                             originBytes.InsertRange(0, VSEditor.EditTrack.GWL.GetRange(index, (Mathf.CeilToInt(LeftDrawPos) - index)));
-                            LeftDrawPos = noteX;
+                            LeftDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
                         if (noteX > RightDrawPos)
                         {
                             int index = Mathf.CeilToInt(RightDrawPos);
-                            originBytes.AddRange(VSEditor.EditTrack.GWL.GetRange(index, (Mathf.CeilToInt(noteX) - index)));
-                            RightDrawPos = noteX;
+                            originBytes.AddRange(VSEditor.EditTrack.GWL.GetRange(index, (VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration) - index)));
+                            RightDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
 
                         float deltaNote = noteX - DownParameterPos;
@@ -1041,15 +1042,15 @@ namespace UnityEngine.UI
                         float noteR = VSEditor.Ctrl ? DownR : VSEditor.Mouse2ParameterR(Input.mousePosition.y);
                         if (noteX < LeftDrawPos)
                         {
-                            int index = Mathf.CeilToInt(noteX);
+                            int index = VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration);
                             originBytes.InsertRange(0, VSEditor.EditTrack.XSY.GetRange(index, (Mathf.CeilToInt(LeftDrawPos) - index)));
-                            LeftDrawPos = noteX;
+                            LeftDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
                         if (noteX > RightDrawPos)
                         {
                             int index = Mathf.CeilToInt(RightDrawPos);
-                            originBytes.AddRange(VSEditor.EditTrack.XSY.GetRange(index, (Mathf.CeilToInt(noteX) - index)));
-                            RightDrawPos = noteX;
+                            originBytes.AddRange(VSEditor.EditTrack.XSY.GetRange(index, (VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration) - index)));
+                            RightDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
 
                         float deltaNote = noteX - DownParameterPos;
@@ -1214,15 +1215,15 @@ namespace UnityEngine.UI
                             float noteR = VSEditor.Ctrl ? DownPitch : VSEditor.Mouse2Pitch(Input.mousePosition.y);
                             if (noteX < LeftDrawPos)
                             {
-                                int index = Mathf.CeilToInt(noteX);
+                                int index = VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration);
                                 originShorts.InsertRange(0, VSEditor.EditTrack.PIT.GetRange(index, (Mathf.CeilToInt(LeftDrawPos) - index)));
-                                LeftDrawPos = noteX;
+                                LeftDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                             }
                             if (noteX > RightDrawPos)
                             {
                                 int index = Mathf.CeilToInt(RightDrawPos);
-                                originShorts.AddRange(VSEditor.EditTrack.PIT.GetRange(index, (Mathf.CeilToInt(noteX) - index)));
-                                RightDrawPos = noteX;
+                                originShorts.AddRange(VSEditor.EditTrack.PIT.GetRange(index, (VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration) - index)));
+                                RightDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                             }
 
                             float deltaNote = noteX - DownParameterPos;
@@ -1278,15 +1279,15 @@ namespace UnityEngine.UI
                         float noteR = VSEditor.Mouse2ParameterR(Input.mousePosition.y);
                         if (noteX < LeftDrawPos)
                         {
-                            int index = Mathf.CeilToInt(noteX);
+                            int index = VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration);
                             originBytes.InsertRange(0, VSEditor.EditTrack.DYN.GetRange(index, (Mathf.CeilToInt(LeftDrawPos) - index)));
-                            LeftDrawPos = noteX;
+                            LeftDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
                         if (noteX > RightDrawPos)
                         {
                             int index = Mathf.CeilToInt(RightDrawPos);
-                            originBytes.AddRange(VSEditor.EditTrack.DYN.GetRange(index, (Mathf.CeilToInt(noteX) - index)));
-                            RightDrawPos = noteX;
+                            originBytes.AddRange(VSEditor.EditTrack.DYN.GetRange(index, (VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration) - index)));
+                            RightDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
 
                         float deltaNote = noteX - DownParameterPos;
@@ -1321,15 +1322,15 @@ namespace UnityEngine.UI
                         float noteR = VSEditor.Mouse2ParameterR(Input.mousePosition.y);
                         if (noteX < LeftDrawPos)
                         {
-                            int index = Mathf.CeilToInt(noteX);
+                            int index = VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration);
                             originBytes.InsertRange(0, VSEditor.EditTrack.STR.GetRange(index, (Mathf.CeilToInt(LeftDrawPos) - index)));
-                            LeftDrawPos = noteX;
+                            LeftDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
                         if (noteX > RightDrawPos)
                         {
                             int index = Mathf.CeilToInt(RightDrawPos);
-                            originBytes.AddRange(VSEditor.EditTrack.STR.GetRange(index, (Mathf.CeilToInt(noteX) - index)));
-                            RightDrawPos = noteX;
+                            originBytes.AddRange(VSEditor.EditTrack.STR.GetRange(index, (VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration) - index)));
+                            RightDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
 
                         float deltaNote = noteX - DownParameterPos;
@@ -1361,15 +1362,15 @@ namespace UnityEngine.UI
                         float noteR = VSEditor.Mouse2ParameterR(Input.mousePosition.y);
                         if (noteX < LeftDrawPos)
                         {
-                            int index = Mathf.CeilToInt(noteX);
+                            int index = VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration);
                             originBytes.InsertRange(0, VSEditor.EditTrack.BRI.GetRange(index, (Mathf.CeilToInt(LeftDrawPos) - index)));
-                            LeftDrawPos = noteX;
+                            LeftDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
                         if (noteX > RightDrawPos)
                         {
                             int index = Mathf.CeilToInt(RightDrawPos);
-                            originBytes.AddRange(VSEditor.EditTrack.BRI.GetRange(index, (Mathf.CeilToInt(noteX) - index)));
-                            RightDrawPos = noteX;
+                            originBytes.AddRange(VSEditor.EditTrack.BRI.GetRange(index, (VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration) - index)));
+                            RightDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
 
                         float deltaNote = noteX - DownParameterPos;
@@ -1402,15 +1403,15 @@ namespace UnityEngine.UI
                         float noteR = VSEditor.Mouse2ParameterR(Input.mousePosition.y);
                         if (noteX < LeftDrawPos)
                         {
-                            int index = Mathf.CeilToInt(noteX);
+                            int index = VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration);
                             originBytes.InsertRange(0, VSEditor.EditTrack.VOC.GetRange(index, (Mathf.CeilToInt(LeftDrawPos) - index)));
-                            LeftDrawPos = noteX;
+                            LeftDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
                         if (noteX > RightDrawPos)
                         {
                             int index = Mathf.CeilToInt(RightDrawPos);
-                            originBytes.AddRange(VSEditor.EditTrack.VOC.GetRange(index, (Mathf.CeilToInt(noteX) - index)));
-                            RightDrawPos = noteX;
+                            originBytes.AddRange(VSEditor.EditTrack.VOC.GetRange(index, (VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration) - index)));
+                            RightDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
 
                         float deltaNote = noteX - DownParameterPos;
@@ -1444,15 +1445,15 @@ namespace UnityEngine.UI
                         float noteR = VSEditor.Mouse2ParameterR(Input.mousePosition.y);
                         if (noteX < LeftDrawPos)
                         {
-                            int index = Mathf.CeilToInt(noteX);
+                            int index = VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration);
                             originBytes.InsertRange(0, VSEditor.EditTrack.BRE.GetRange(index, (Mathf.CeilToInt(LeftDrawPos) - index)));
-                            LeftDrawPos = noteX;
+                            LeftDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
                         if (noteX > RightDrawPos)
                         {
                             int index = Mathf.CeilToInt(RightDrawPos);
-                            originBytes.AddRange(VSEditor.EditTrack.BRE.GetRange(index, (Mathf.CeilToInt(noteX) - index)));
-                            RightDrawPos = noteX;
+                            originBytes.AddRange(VSEditor.EditTrack.BRE.GetRange(index, (VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration) - index)));
+                            RightDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
 
                         float deltaNote = noteX - DownParameterPos;
@@ -1485,15 +1486,15 @@ namespace UnityEngine.UI
                         float noteR = VSEditor.Mouse2ParameterR(Input.mousePosition.y);
                         if (noteX < LeftDrawPos)
                         {
-                            int index = Mathf.CeilToInt(noteX);
+                            int index = VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration);
                             originBytes.InsertRange(0, VSEditor.EditTrack.GEN.GetRange(index, (Mathf.CeilToInt(LeftDrawPos) - index)));
-                            LeftDrawPos = noteX;
+                            LeftDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
                         if (noteX > RightDrawPos)
                         {
                             int index = Mathf.CeilToInt(RightDrawPos);
-                            originBytes.AddRange(VSEditor.EditTrack.GEN.GetRange(index, (Mathf.CeilToInt(noteX) - index)));
-                            RightDrawPos = noteX;
+                            originBytes.AddRange(VSEditor.EditTrack.GEN.GetRange(index, (VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration) - index)));
+                            RightDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
 
                         float deltaNote = noteX - DownParameterPos;
@@ -1526,15 +1527,15 @@ namespace UnityEngine.UI
                         float noteR = VSEditor.Mouse2ParameterR(Input.mousePosition.y);
                         if (noteX < LeftDrawPos)
                         {
-                            int index = Mathf.CeilToInt(noteX);
+                            int index = VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration);
                             originBytes.InsertRange(0, VSEditor.EditTrack.GWL.GetRange(index, (Mathf.CeilToInt(LeftDrawPos) - index)));
-                            LeftDrawPos = noteX;
+                            LeftDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
                         if (noteX > RightDrawPos)
                         {
                             int index = Mathf.CeilToInt(RightDrawPos);
-                            originBytes.AddRange(VSEditor.EditTrack.GWL.GetRange(index, (Mathf.CeilToInt(noteX) - index)));
-                            RightDrawPos = noteX;
+                            originBytes.AddRange(VSEditor.EditTrack.GWL.GetRange(index, (VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration) - index)));
+                            RightDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
 
                         float deltaNote = noteX - DownParameterPos;
@@ -1567,15 +1568,15 @@ namespace UnityEngine.UI
                         float noteR = VSEditor.Mouse2ParameterR(Input.mousePosition.y);
                         if (noteX < LeftDrawPos)
                         {
-                            int index = Mathf.CeilToInt(noteX);
+                            int index = VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration);
                             originBytes.InsertRange(0, VSEditor.EditTrack.XSY.GetRange(index, (Mathf.CeilToInt(LeftDrawPos) - index)));
-                            LeftDrawPos = noteX;
+                            LeftDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
                         if (noteX > RightDrawPos)
                         {
                             int index = Mathf.CeilToInt(RightDrawPos);
-                            originBytes.AddRange(VSEditor.EditTrack.XSY.GetRange(index, (Mathf.CeilToInt(noteX) - index)));
-                            RightDrawPos = noteX;
+                            originBytes.AddRange(VSEditor.EditTrack.XSY.GetRange(index, (VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration) - index)));
+                            RightDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
 
                         float deltaNote = noteX - DownParameterPos;
@@ -1611,15 +1612,15 @@ namespace UnityEngine.UI
                         float noteR = VSEditor.Mouse2Pitch(Input.mousePosition.y);
                         if (noteX < LeftDrawPos)
                         {
-                            int index = Mathf.CeilToInt(noteX);
+                            int index = VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration);
                             originShorts.InsertRange(0, VSEditor.EditTrack.PIT.GetRange(index, (Mathf.CeilToInt(LeftDrawPos) - index)));
-                            LeftDrawPos = noteX;
+                            LeftDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
                         if (noteX > RightDrawPos)
                         {
                             int index = Mathf.CeilToInt(RightDrawPos);
-                            originShorts.AddRange(VSEditor.EditTrack.PIT.GetRange(index, (Mathf.CeilToInt(noteX) - index)));
-                            RightDrawPos = noteX;
+                            originShorts.AddRange(VSEditor.EditTrack.PIT.GetRange(index, (VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration) - index)));
+                            RightDrawPos = VSMath.LimitRange(noteX, 0, VSEditor.Duration);
                         }
 
                         float deltaNote = noteX - DownParameterPos;
@@ -3466,7 +3467,8 @@ namespace UnityEngine.UI
                                 for (; i < VSEditor.EditTrack.Notes.Count; i++)
                                 {
                                     Note note = VSEditor.EditTrack.Notes[i];
-                                    if (note.isSelected || note.pos >= e) break;
+                                    if (note.pos >= e) break;
+                                    if (note.isSelected) continue;
                                     if ((int)note.pitch < EndNoteY && (int)note.pitch > StartNoteY)
                                     {
                                         note.isSelected = true;
@@ -3479,7 +3481,8 @@ namespace UnityEngine.UI
                                 for (; i < VSEditor.EditTrack.Notes.Count; i++)
                                 {
                                     Note note = VSEditor.EditTrack.Notes[i];
-                                    if (note.isSelected || note.pos >= e) break;
+                                    if (note.pos >= e) break;
+                                    if (note.isSelected) continue;
                                     note.isSelected = true;
                                     VSEditor.SelectedNotes.Add(note);
                                 }
@@ -3659,14 +3662,15 @@ namespace UnityEngine.UI
         {
             // This needs at least two anchors from pitch mode. Cells from the ceiling of the first
             // anchor's x up to, but not including, the truncated last x are rewritten; for
-            // example, anchors at 10.5 and 20.7 cover cells 11 to 19. Original values are copied
-            // first for the undo record. New values use the same hundredth offset from the track
-            // pitch as pencil drawing.
+            // example, anchors at 10.5 and 20.7 cover cells 11 to 19; both ends are kept within
+            // the curves, 0 to VSEditor.Duration. Original values are copied first for the undo
+            // record. New values use the same hundredth offset from the track pitch as pencil
+            // drawing.
             if (!Anchor.isParameter && Anchor.Anchors.Count > 1)
             {
 
-                LeftDrawPos = Anchor.Anchors[0].x;
-                RightDrawPos = Anchor.Anchors[Anchor.Anchors.Count - 1].x;
+                LeftDrawPos = VSMath.LimitRange(Anchor.Anchors[0].x, 0, VSEditor.Duration);
+                RightDrawPos = VSMath.LimitRange(Anchor.Anchors[Anchor.Anchors.Count - 1].x, 0, VSEditor.Duration);
                 int index = Mathf.CeilToInt(LeftDrawPos);
                 List<short> original = new List<short>();
                 List<float> x = new List<float>();
