@@ -77,7 +77,7 @@ namespace VocalSharp
         /// <summary>
         /// 默认声库
         /// </summary>
-        public static Singer DefautSinger;
+        public static Singer DefaultSinger;
         /// <summary>
         /// 预置声库
         /// </summary>
@@ -128,7 +128,7 @@ namespace VocalSharp
         public void ReadImage()
         {
             // The description picture is loaded lazily. Any failure falls back to
-            // DefautSinger.Image, so DefautSinger must already be assigned or the catch itself
+            // DefaultSinger.Image, so DefaultSinger must already be assigned or the catch itself
             // throws.
             try
             {
@@ -154,7 +154,7 @@ namespace VocalSharp
             }
             catch
             {
-                Image = DefautSinger.Image;
+                Image = DefaultSinger.Image;
             }
         }
         private void ReadOldImage()
@@ -186,7 +186,7 @@ namespace VocalSharp
             }
             catch
             {
-                Image = DefautSinger.Image;
+                Image = DefaultSinger.Image;
             }
         }
         /// <summary>
@@ -415,7 +415,7 @@ namespace VocalSharp
         {
             // This is a reference comparison: the built-in default singer has no sample indexes
             // and always answers with the shared default index.
-            if (this == DefautSinger) return SymbolIndex.DefaultSymbolIndex;
+            if (this == DefaultSinger) return SymbolIndex.DefaultSymbolIndex;
             // The pitch value is used directly as an index into the 128-entry table. Every entry
             // has a VSDXIndex because ReadSRDX adds one for each distinct name.
             string sample = Samples[(int)pitch];
@@ -429,7 +429,7 @@ namespace VocalSharp
         /// <returns>SymbolIndex</returns>
         public SymbolIndex GetSymbolIndex(string sample, string symbol)
         {
-            if (this == DefautSinger) return SymbolIndex.DefaultSymbolIndex;
+            if (this == DefaultSinger) return SymbolIndex.DefaultSymbolIndex;
             // A sample name not used by any pitch yields the blank index instead of a dictionary
             // lookup.
             if (Array.Exists(Samples, item => item == sample))
@@ -524,7 +524,7 @@ namespace VocalSharp
         public string GetSymbols(string lyric)
         {
             // The default singer has no LSD and always returns this fixed symbol string.
-            if (this == DefautSinger) return "#~";
+            if (this == DefaultSinger) return "#~";
             return LSD.GetSymbol(lyric);
         }
     }

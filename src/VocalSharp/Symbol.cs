@@ -42,7 +42,7 @@ namespace VocalSharp
             // Two presses less than 0.5 s apart in real time (unaffected by timeScale) switch the
             // edited symbol.
             if (Time.realtimeSinceStartup - LastClickTime < 0.5f) //双击判断
-                VSDXTool.ChangeEidtSymbol(this);
+                VSDXTool.ChangeEditSymbol(this);
             LastClickTime = Time.realtimeSinceStartup;
         }
         /// <summary>

@@ -17,7 +17,7 @@ namespace VocalSharp
         /// 切换编辑的音符: the one edited until now looks normal again and its panel is hidden; the
         /// new one takes the edit look and its panel shows.
         /// </summary>
-        public void ChangeEidtSymbol(Symbol symbol)
+        public void ChangeEditSymbol(Symbol symbol)
         {
             if (editSymbol != null)
             {

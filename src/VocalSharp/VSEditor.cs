@@ -129,14 +129,14 @@ namespace VocalSharp
         {
             Track.VSEditor = this;
             Theory.InitFrequencyTables();
-            Singer.DefautSinger = new Singer(DefaultSingerName, DefaultSingerDescription, DefaultSingerLyric, DefaultSingerColor, DefaultSingerSelectedColor, DefaultSingerHead, DefaultSingerImage);
+            Singer.DefaultSinger = new Singer(DefaultSingerName, DefaultSingerDescription, DefaultSingerLyric, DefaultSingerColor, DefaultSingerSelectedColor, DefaultSingerHead, DefaultSingerImage);
         }
 
         void Start()
         {
             EditProject = new Project();
             Singer singer = string.IsNullOrEmpty(SingerPath) ? null : Singer.ReadSRDX(SingerPath);
-            EditTrack = new NoteTrack("Track 1", EditProject, singer ?? Singer.DefautSinger) { TrackPanel = TrackPanel, TrackBox = TrackBox };
+            EditTrack = new NoteTrack("Track 1", EditProject, singer ?? Singer.DefaultSinger) { TrackPanel = TrackPanel, TrackBox = TrackBox };
             TrackBox.Track = EditTrack;
             Relayout();
             TrackBox.Draw();

@@ -37,7 +37,7 @@ namespace EditorTests
             Note b = DrawNote(1440, 480, Pitch.C5);
             Player.Click(InputButton.Left, X(720), Y(Pitch.A4));
             Assert.Equal(new[] { a }, Editor.SelectedNotes);
-            Assert.Equal(Singer.DefautSinger.SelectedColor, Editor.PianoWindowRender.Notes[0].GetComponent<NoteSelf>().Back.color);
+            Assert.Equal(Singer.DefaultSinger.SelectedColor, Editor.PianoWindowRender.Notes[0].GetComponent<NoteSelf>().Back.color);
             Player.Frame(31);
             WithKey(KeyCode.LeftControl, () => Player.Click(InputButton.Left, X(1680), Y(Pitch.C5)));
             Assert.True(a.isSelected && b.isSelected);

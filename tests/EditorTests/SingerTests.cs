@@ -60,7 +60,7 @@ namespace EditorTests
             Singer singer = Singer.ReadSRDX(path);
             File.Delete(path);
             singer.ReadImage();
-            Assert.Same(Singer.DefautSinger.Image, singer.Image);
+            Assert.Same(Singer.DefaultSinger.Image, singer.Image);
         }
 
         [Fact]
@@ -87,8 +87,8 @@ namespace EditorTests
 
             Assert.Same(VSDX.DefaultVSDX, singer.GetVSDX(SymbolIndex.DefaultSymbolIndex));
             Assert.Same(VSDX.BlankVSDX, singer.GetVSDX(SymbolIndex.BlankSymbolIndex));
-            Assert.Equal("#~", Singer.DefautSinger.GetSymbols("la"));
-            Assert.Same(SymbolIndex.DefaultSymbolIndex, Singer.DefautSinger.GetSymbolIndex("low", " la"));
+            Assert.Equal("#~", Singer.DefaultSinger.GetSymbols("la"));
+            Assert.Same(SymbolIndex.DefaultSymbolIndex, Singer.DefaultSinger.GetSymbolIndex("low", " la"));
         }
     }
 }

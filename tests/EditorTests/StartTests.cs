@@ -14,9 +14,9 @@ namespace EditorTests
             Assert.Same(Player.Scene.VSDXMFTool, SymbolText.VSDXMFTool);
             Assert.Same(Player.Scene.VSDXMFTool, SymbolFile.VSDXMFTool);
             Assert.NotNull(Theory.pitch2f);
-            Assert.Equal("Preset", Singer.DefautSinger.Name);
+            Assert.Equal("Preset", Singer.DefaultSinger.Name);
             Assert.Same(Track, Assert.Single(Editor.EditProject.Tracks));
-            Assert.Same(Singer.DefautSinger, Track.Singer);
+            Assert.Same(Singer.DefaultSinger, Track.Singer);
             Assert.Empty(Track.Notes);
             Assert.Equal(("动态", "128"), (Window.ParameterName.text, Window.DefaultValue.text));
             Assert.Equal(NoteTrack.StartDuration, Editor.Duration);

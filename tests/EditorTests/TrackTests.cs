@@ -103,7 +103,7 @@ namespace EditorTests
             TrackPanel panel = new UnityEngine.GameObject("panel").AddComponent<TrackPanel>();
             panel.Mute = new UnityEngine.GameObject("mute").AddComponent<UnityEngine.UI.Toggle>();
             panel.Solo = new UnityEngine.GameObject("solo").AddComponent<UnityEngine.UI.Toggle>();
-            NoteTrack other = new NoteTrack("other", Editor.EditProject, Singer.DefautSinger) { TrackPanel = panel };
+            NoteTrack other = new NoteTrack("other", Editor.EditProject, Singer.DefaultSinger) { TrackPanel = panel };
             Assert.True(other.HasVoice);
             Track.IsSolo = true;
             Assert.True(Track.HasVoice);
