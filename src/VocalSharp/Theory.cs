@@ -36,7 +36,7 @@ namespace VocalSharp
         public static Pitch GetPitch(string pitch)
         {
             // The scan covers indices 0 to 127. At indices 1, 3, 6, 8 and 10 within an octave, the
-            // alternate name from Beta2Sharp is also accepted.
+            // alternate name from Flat2Sharp is also accepted.
             for (int i = 0; i < 128; i++)
             {
                 switch (i % 12)
@@ -46,7 +46,7 @@ namespace VocalSharp
                     case 8:
                     case 3:
                     case 10:
-                        if (pitch == ((Pitch)i).ToString() || pitch == Beta2Sharp(i)) return (Pitch)i;
+                        if (pitch == ((Pitch)i).ToString() || pitch == Flat2Sharp(i)) return (Pitch)i;
                         else continue;
                     default:
                         if (pitch == ((Pitch)i).ToString()) return (Pitch)i;
@@ -70,7 +70,7 @@ namespace VocalSharp
                     case 8:
                     case 3:
                     case 10:
-                        if (pitch == ((Pitch)i).ToString() || pitch == Beta2Sharp(i)) return i;
+                        if (pitch == ((Pitch)i).ToString() || pitch == Flat2Sharp(i)) return i;
                         else continue;
                     default:
                         if (pitch == ((Pitch)i).ToString()) return i;
@@ -119,7 +119,7 @@ namespace VocalSharp
         /// </summary>
         /// <param name="pitch">音高</param>
         /// <returns>另一音名</returns>
-        public static string Beta2Sharp(int pitch)
+        public static string Flat2Sharp(int pitch)
         {
             switch (pitch % 12)
             {
@@ -138,7 +138,7 @@ namespace VocalSharp
         /// </summary>
         /// <param name="pitch">音高</param>
         /// <returns>另一音名</returns>
-        public static string Beta2Sharp(Pitch pitch)
+        public static string Flat2Sharp(Pitch pitch)
         {
             switch ((int)pitch % 12)
             {
@@ -184,7 +184,7 @@ namespace VocalSharp
         public static float GetPitchIndex(float frequency)
         {
             // This maps 440 Hz to 57, and one octave adds 12. For example, 880 Hz gives 69.
-            return 12 * Mathf.Log(frequency / 440, 2) + 57;
+            return 12 * Mathf.Log(frequency / 440, 2) + A4;
         }
         /// <summary>
         /// 获取频率对应的音高(以100分音为单位）
@@ -195,7 +195,7 @@ namespace VocalSharp
         {
             // This works in cents, with 440 Hz at 5700. For example, 880 Hz gives 6900; fractions
             // are truncated toward zero.
-            return (int)(1200 * Mathf.Log(frequency / 440, 2)) + 5700;
+            return (int)(1200 * Mathf.Log(frequency / 440, 2)) + A4Percent;
         }
     }
 }

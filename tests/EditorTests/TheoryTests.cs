@@ -21,7 +21,7 @@ namespace EditorTests
             Assert.Equal(57, Theory.GetPitchIndex("A4"));
             Assert.Equal(Pitch.Db4, Theory.GetPitch("C#4"));
             Assert.Equal(Pitch.Db4, Theory.GetPitch("Db4"));
-            Assert.Equal("C#4", Theory.Beta2Sharp(Pitch.Db4));
+            Assert.Equal("C#4", Theory.Flat2Sharp(Pitch.Db4));
             Assert.Equal("A4", Theory.PitchString(Pitch.A4));
             Assert.Equal(128, Theory.GetPitchIndex("H4"));
         }
