@@ -8,7 +8,7 @@ namespace VocalSharp
         /// <summary>
         /// The default vibrato starts at 0.25, with amplitude 0.5, frequency 5.5 and phase 0.
         /// </summary>
-        public static Trill DefaultTrill = new Trill(1.0f/4.0f, 0.5f, 11.0f/2.0f, 0);
+        public static Trill DefaultTrill = new Trill(0.25f, 0.5f, 5.5f, 0);
         /// <summary>
         /// 相对音符开头位置
         /// </summary>

@@ -2433,9 +2433,10 @@ namespace UnityEngine.UI
                 {
                     DeltaPos = VSEditor.Alt ? (int)VSEditor.PianoX2Pos(VSEditor.Mouse2PianoX(Input.mousePosition.x)) - DownPos : VSEditor.Pos2PianoQuantificationPos(VSEditor.PianoX2Pos(VSEditor.Mouse2PianoX(Input.mousePosition.x)) - DownPos);
                     // Duration is computed from TempNote, the press-time copy, so the delta does
-                    // not compound across frames. The minimum length is 1 with Alt, otherwise 1920
-                    // / PianoQuantificationLevel in integer division, for example 120 at level 16.
-                    TailStretch.duration = Math.Max(TempNote.duration + DeltaPos, VSEditor.Alt ? 1 : 1920 / VSEditor.PianoQuantificationLevel);
+                    // not compound across frames. The minimum length is 1 with Alt, otherwise
+                    // Theory.resolution (1920) / PianoQuantificationLevel in integer division, for
+                    // example 120 at level 16.
+                    TailStretch.duration = Math.Max(TempNote.duration + DeltaPos, VSEditor.Alt ? 1 : Theory.resolution / VSEditor.PianoQuantificationLevel);
                     int curIndex = VSEditor.EditTrack.Notes.IndexOf(TailStretch);
                     // The tail cannot pass the next note's start. Notes[curIndex + 1] is treated
                     // as the following note, so this relies on Notes being kept in position order.
@@ -2457,7 +2458,7 @@ namespace UnityEngine.UI
                     int curIndex = VSEditor.EditTrack.Notes.IndexOf(HeadStretch);
                     if (curIndex == 0) leftBound = 0;
                     else leftBound = VSEditor.EditTrack.Notes[curIndex - 1].pos + VSEditor.EditTrack.Notes[curIndex - 1].duration;
-                    HeadStretch.pos = VSMath.LimitRange(TempNote.pos + DeltaPos, leftBound, rightBound - (VSEditor.Alt ? 1 : 1920 / VSEditor.PianoQuantificationLevel));
+                    HeadStretch.pos = VSMath.LimitRange(TempNote.pos + DeltaPos, leftBound, rightBound - (VSEditor.Alt ? 1 : Theory.resolution / VSEditor.PianoQuantificationLevel));
                     HeadStretch.duration = rightBound - HeadStretch.pos;
                     VSEditor.PianoWindowRender.DrawNotes();
                     VSEditor.EditTrack.TrackBox.Draw();
