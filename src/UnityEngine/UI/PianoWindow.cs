@@ -1097,10 +1097,10 @@ namespace UnityEngine.UI
                                     switch (CURLong.CURType)
                                     {
                                         case CURType.Head:
-                                            float headY = CURLong.RightSyllable.points[0].x;
+                                            float bodyStart = CURLong.RightSyllable.points[0].x;
                                             // The head start may move left freely but never past
                                             // the body's first point.
-                                            float newHeadPos = Math.Min(VSEditor.PianoX2Pos(VSEditor.Mouse2PianoX(Input.mousePosition.x)), headY);
+                                            float newHeadPos = Math.Min(VSEditor.PianoX2Pos(VSEditor.Mouse2PianoX(Input.mousePosition.x)), bodyStart);
                                             CURLong.RightSyllable.ReCURHead(newHeadPos);
                                             CUR.Draw();
                                             break;
@@ -1110,10 +1110,10 @@ namespace UnityEngine.UI
                                             // head's first x and the body's last x. After
                                             // ReCURStart moves the body, the head is applied again
                                             // with its unchanged first x.
-                                            float upHeadY = CURLong.RightSyllable.headPoints[0].x, upBodyY = CURLong.RightSyllable.points[CURLong.RightSyllable.points.Count - 1].x;
-                                            float newPos = VSMath.LimitRange(VSEditor.PianoX2Pos(VSEditor.Mouse2PianoX(Input.mousePosition.x)), upHeadY, upBodyY);
+                                            float headStart = CURLong.RightSyllable.headPoints[0].x, bodyEnd = CURLong.RightSyllable.points[CURLong.RightSyllable.points.Count - 1].x;
+                                            float newPos = VSMath.LimitRange(VSEditor.PianoX2Pos(VSEditor.Mouse2PianoX(Input.mousePosition.x)), headStart, bodyEnd);
                                             CURLong.RightSyllable.ReCURStart(newPos);
-                                            CURLong.RightSyllable.ReCURHead(upHeadY);
+                                            CURLong.RightSyllable.ReCURHead(headStart);
                                             CUR.Draw();
                                             XSY.Draw();
                                             break;
@@ -1126,8 +1126,8 @@ namespace UnityEngine.UI
                                 // is bounded by the left syllable's first body x and the right
                                 // syllable's last body x, so the joint cannot pass the far end of
                                 // either body.
-                                float upY = CURLong.LeftSyllable.points[0].x, downY = CURLong.RightSyllable.points[CURLong.RightSyllable.points.Count - 1].x;
-                                float newPos = VSMath.LimitRange(VSEditor.PianoX2Pos(VSEditor.Mouse2PianoX(Input.mousePosition.x)), upY, downY);
+                                float leftBodyStart = CURLong.LeftSyllable.points[0].x, rightBodyEnd = CURLong.RightSyllable.points[CURLong.RightSyllable.points.Count - 1].x;
+                                float newPos = VSMath.LimitRange(VSEditor.PianoX2Pos(VSEditor.Mouse2PianoX(Input.mousePosition.x)), leftBodyStart, rightBodyEnd);
                                 CURLong.LeftSyllable.ReCUREnd(newPos);
                                 CURLong.RightSyllable.ReCURStart(newPos);
                                 CUR.Draw();
@@ -1142,19 +1142,19 @@ namespace UnityEngine.UI
                                         // is bounded by the body's first x and the tail's last x.
                                         // The tail is applied again with its unchanged end after
                                         // the body moves.
-                                        float upBodyY = CURLong.LeftSyllable.points[0].x, upTailY = CURLong.LeftSyllable.tailPoints[CURLong.LeftSyllable.tailPoints.Count - 1].x;
-                                        float newPos = VSMath.LimitRange(VSEditor.PianoX2Pos(VSEditor.Mouse2PianoX(Input.mousePosition.x)), upBodyY, upTailY);
+                                        float bodyStart = CURLong.LeftSyllable.points[0].x, tailEnd = CURLong.LeftSyllable.tailPoints[CURLong.LeftSyllable.tailPoints.Count - 1].x;
+                                        float newPos = VSMath.LimitRange(VSEditor.PianoX2Pos(VSEditor.Mouse2PianoX(Input.mousePosition.x)), bodyStart, tailEnd);
                                         CURLong.LeftSyllable.ReCUREnd(newPos);
-                                        CURLong.LeftSyllable.ReCURTail(upTailY);
+                                        CURLong.LeftSyllable.ReCURTail(tailEnd);
                                         CUR.Draw();
                                         XSY.Draw();
                                         break;
 
                                     case CURType.Tail:
-                                        float upTailY1 = CURLong.LeftSyllable.points[CURLong.LeftSyllable.points.Count - 1].x;
+                                        float bodyEnd = CURLong.LeftSyllable.points[CURLong.LeftSyllable.points.Count - 1].x;
                                         // The tail end may move right freely but never left of the
                                         // body's last point.
-                                        float newTailPos = Math.Max(VSEditor.PianoX2Pos(VSEditor.Mouse2PianoX(Input.mousePosition.x)), upTailY1);
+                                        float newTailPos = Math.Max(VSEditor.PianoX2Pos(VSEditor.Mouse2PianoX(Input.mousePosition.x)), bodyEnd);
                                         CURLong.LeftSyllable.ReCURTail(newTailPos);
                                         CUR.Draw();
                                         break;
@@ -1170,8 +1170,6 @@ namespace UnityEngine.UI
                                 case CURType.Self:
                                     float leftSelfBound = CURShort.Syllable.points[CURShort.index - 1].x;
                                     float rightSelfBound = CURShort.Syllable.points[CURShort.index + 1].x;
-                                    float upSelfY = CURShort.Syllable.points[0].y;
-                                    float downSelfY = CURShort.Syllable.points[CURShort.Syllable.points.Count - 1].y;
                                     float newSelfX = VSEditor.Shift ? DownParameterPos : VSEditor.PianoX2Pos(VSEditor.Mouse2PianoX(Input.mousePosition.x));
                                     CURShort.Syllable.points[CURShort.index] = new Vector2(VSMath.LimitRange(CURShort.Syllable.points[CURShort.index].x + newSelfX - DownParameterPos, leftSelfBound, rightSelfBound), CURShort.Syllable.points[CURShort.index].y);
                                     DownParameterPos = newSelfX;
@@ -1180,8 +1178,6 @@ namespace UnityEngine.UI
                                 case CURType.Tail:
                                     float leftTailBound = CURShort.Syllable.tailPoints[CURShort.index - 1].x;
                                     float rightTailBound = CURShort.Syllable.tailPoints[CURShort.index + 1].x;
-                                    float upTailY = CURShort.Syllable.tailPoints[0].y;
-                                    float downTailY = CURShort.Syllable.tailPoints[CURShort.Syllable.tailPoints.Count - 1].y;
                                     float newTailX = VSEditor.Shift ? DownParameterPos : VSEditor.PianoX2Pos(VSEditor.Mouse2PianoX(Input.mousePosition.x));
                                     CURShort.Syllable.tailPoints[CURShort.index] = new Vector2(VSMath.LimitRange(CURShort.Syllable.tailPoints[CURShort.index].x + newTailX - DownParameterPos, leftTailBound, rightTailBound), CURShort.Syllable.tailPoints[CURShort.index].y);
                                     DownParameterPos = newTailX;
@@ -1190,8 +1186,6 @@ namespace UnityEngine.UI
                                 case CURType.Head:
                                     float leftHeadBound = CURShort.Syllable.headPoints[CURShort.index - 1].x;
                                     float rightHeadBound = CURShort.Syllable.headPoints[CURShort.index + 1].x;
-                                    float upHeadY = CURShort.Syllable.headPoints[0].y;
-                                    float downHeadY = CURShort.Syllable.headPoints[CURShort.Syllable.headPoints.Count - 1].y;
                                     float newHeadX = VSEditor.Shift ? DownParameterPos : VSEditor.PianoX2Pos(VSEditor.Mouse2PianoX(Input.mousePosition.x));
                                     CURShort.Syllable.headPoints[CURShort.index] = new Vector2(VSMath.LimitRange(CURShort.Syllable.headPoints[CURShort.index].x + newHeadX - DownParameterPos, leftHeadBound, rightHeadBound), CURShort.Syllable.headPoints[CURShort.index].y);
                                     DownParameterPos = newHeadX;
