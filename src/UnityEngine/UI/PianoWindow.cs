@@ -1224,12 +1224,11 @@ namespace UnityEngine.UI
                             if (deltaNote > 0)//鼠标右移
                             {
                                 int end = VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.Duration); //向上取整
-                                int o = VSMath.LimitRange(Mathf.CeilToInt(DownParameterPos), 0, VSEditor.EditTrack.Duration);
                                 // PIT stores each cell as 100 times the drawn pitch minus the
                                 // track pitch at that cell, so the track pitch array is in the
                                 // same hundredth units. Example: drawn pitch 60.5 over a track
                                 // pitch of 6000 stores 50.
-                                for (int i = o; i < end; i++)
+                                for (int i = VSMath.LimitRange(Mathf.CeilToInt(DownParameterPos), 0, VSEditor.EditTrack.Duration); i < end; i++)
                                 {
                                     VSEditor.EditTrack.PIT[i] = (short)(100 * VSMath.LineLerp(DownPitch, noteR, (i - DownParameterPos) / deltaNote) - VSEditor.EditTrack.pitch[VSEditor.EditProject.Pos2Index(i)]);
                                 }
@@ -1621,8 +1620,7 @@ namespace UnityEngine.UI
                         if (deltaNote > 0)//鼠标右移
                         {
                             int end = VSMath.LimitRange(Mathf.CeilToInt(noteX), 0, VSEditor.EditTrack.Duration); //向上取整
-                            int o = VSMath.LimitRange(Mathf.CeilToInt(DownParameterPos), 0, VSEditor.EditTrack.Duration);
-                            for (int i = o; i < end; i++)
+                            for (int i = VSMath.LimitRange(Mathf.CeilToInt(DownParameterPos), 0, VSEditor.EditTrack.Duration); i < end; i++)
                             {
                                 VSEditor.EditTrack.PIT[i] = 0;
                             }
